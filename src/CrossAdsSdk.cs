@@ -23,6 +23,7 @@ public class CrossAppsAd : MonoBehaviour {
 
     [SerializeField]
     private UIElements uiElements;
+    [SerializeField]
     private string url = "http://ads.example/newad/adslots.php";
 
     private float imageScale = 0f;

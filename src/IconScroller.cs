@@ -434,7 +434,7 @@ public class IconScroller : MonoBehaviour
 
 					toCenterStartPos = obj.transform.position;
 
-                    dialogRequest.CurrentIconSet = (int)lastCenteredObjectIndex;
+                    dialogRequest.CurrentIconSet = lastCenteredObjectIndex;
 				}
 			}//if (updateCenterIndex)
         }//for (int i = bottomArrayIndex; i <= topArrayIndex; i++)

@@ -406,7 +406,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener
 									// Bet Max always uses 20 lines and the highest affordable bet,
 									// then spins at once if credits cover it.
 									linesCount = 20;
-									showPayLines.showLineNumber(linesCount);
+									showPayLines.showLineNumbers(linesCount);
 									betSum = ((SlotsPreferences.Instance.Credits < maxBet * linesCount) ? (int)(SlotsPreferences.Instance.Credits / linesCount) :  maxBet); 
 									totalBetSum = betSum * linesCount;
 									checkRefill();

@@ -100,7 +100,7 @@ public class Wheel : MonoBehaviour {
     // Use this for initialization
     void Start () {
         // Generate reel position indexes
-        this.reelChance = GeneralData.reelChance [(this.reelNumber + 2)];
+        this.reelChance = GeneralData.reelChance [this.reelNumber];
         this.reelSymbols = this.generalData.gameSymbols;
         this.objectPooler = this.GetComponent<NewObjectPoolerScript>();
         populateReels ();

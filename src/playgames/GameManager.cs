@@ -46,6 +46,8 @@ namespace playgames
                 Social.localUser.Authenticate((bool success) => {
                     // Set once the sign-in attempt has finished, whether or not it succeeded.
                     hasSignedIn = true;
+                    if (success && AuthenticationSuccessEvent != null)
+                        AuthenticationSuccessEvent();
                 });
             }
         }
