@@ -116,8 +116,9 @@ public class Game
         string dialogs = string.Join(", ", Dialogs.Where(d => Find(d) != null)
             .Select(d => d == "message" ? d + " " + Find(d).GetComponent<MessageDialog>().Type : d));
         if (dialogs.Length > 0) yield return "dialogs: " + dialogs;
+        // The promoted apps in the menu's icon panel, 39 units either side of its centre.
         string apps = string.Join(" ", UnityEngine.Object.FindObjectsOfType(typeof(IconExtras)).Select(i => (IconExtras)i)
-            .Where(i => Math.Abs(i.transform.position.x) < 60).Select(i => i.Package));
+            .Where(i => Math.Abs(i.transform.position.x) < 40).Select(i => i.Package));
         if (apps.Length > 0) yield return "apps: " + apps;
         string drawn = string.Join(" ", UnityEngine.Object.FindObjectsOfType(typeof(LinesWinGR)).Where(l => ((LinesWinGR)l).Points.Count > 0).Select(l => ((LinesWinGR)l).gameObject.name));
         if (drawn.Length > 0) yield return "pay lines drawn: " + drawn;

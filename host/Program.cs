@@ -26,6 +26,8 @@ public static class Program
         string line;
         while (!Player.QuitRequested && (line = Console.ReadLine()) != null && line.Trim() != "quit")
             Console.WriteLine("> " + line + "\n" + game.Run(line));
+        // Leaving the app takes its focus away, as on the device.
+        Player.Broadcast("OnApplicationFocus", false);
         return 0;
     }
 }
