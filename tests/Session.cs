@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -70,6 +71,13 @@ public sealed class Session : IDisposable
             UnityEngine.Random.InitState(seed);
             return;
         }
+    }
+
+    /// <summary>What lines 1 and 2 pay at bet 1 when rows 2 and 3 show these symbols.</summary>
+    public static float PredictedWin(int[][] rows, int lines)
+    {
+        string[][] grid = rows.Select(r => new[] { "", "", "sprites_" + r[0], "sprites_" + r[1], "sprites_4" }).ToArray();
+        return ResultChecker.Instance.processResult(lines, grid, 0, out ArrayList won, out ArrayList scatters);
     }
 
     public void Dispose()

@@ -13,12 +13,6 @@ public class SlotGameTests
             .Select(r => new[] { "", "" }.Concat(r.Split(' ')).ToArray()).ToArray();
     }
 
-    static float PredictedWin(int[][] rows, int lines)
-    {
-        string[][] grid = rows.Select(r => new[] { "", "", "sprites_" + r[0], "sprites_" + r[1], "sprites_4" }).ToArray();
-        return ResultChecker.Instance.processResult(lines, grid, 0, out ArrayList l, out ArrayList f);
-    }
-
     [Fact]
     public void PreloaderLoadsTheSlotGame()
     {
@@ -33,7 +27,7 @@ public class SlotGameTests
         {
             s.Run("wait 0.5", "tap no_lines", "tap betone");
             Assert.Equal("4", Session.Text("total_bet"));
-            Session.SeedSpin(rows => PredictedWin(rows, 2) > 0);
+            Session.SeedSpin(rows => Session.PredictedWin(rows, 2) > 0);
             Assert.Contains("credits: 996", s.Run("tap spin"));
             string screen = s.Run("wait 12");
             float win = ResultChecker.Instance.processResult(2, Shown(screen), 1, out ArrayList lines, out ArrayList scatters);
@@ -63,7 +57,7 @@ public class SlotGameTests
         using (var s = new Session())
         {
             s.Run("wait 0.5");
-            Session.SeedSpin(rows => PredictedWin(rows, 1) > 0);
+            Session.SeedSpin(rows => Session.PredictedWin(rows, 1) > 0);
             s.Run("tap spin", "wait 6");
             LinesWinGR line = null;
             for (int i = 0; i < 200 && line == null; i++)
@@ -232,6 +226,44 @@ public class SlotGameTests
         {
             Assert.Contains("AdMob banner shown", s.Started);
             Assert.True(MySingleton<AndroidAdMobController>.Instance.bannerLoaded);
+        }
+    }
+
+    [Fact]
+    public void RateDialogOpensTheStoreFromTheFourthStarOn()
+    {
+        using (var s = new Session())
+        {
+            var dialog = new GameObject("rate_dialog");
+            dialog.transform.position = new Vector3(0, 0, -9);
+            var stars = Enumerable.Range(1, 5).Select(i => new GameObject("rate_star_" + i)).ToArray();
+            for (int i = 0; i < 5; i++)
+            {
+                stars[i].transform.parent = dialog.transform;
+                stars[i].transform.localPosition = new Vector3(-30 + 10 * i, 0, 0);
+                stars[i].AddComponent<BoxCollider2D>().size = new Vector2(8, 8);
+            }
+            dialog.AddComponent<RateDialog>().starButtons = stars;
+            Assert.DoesNotContain("OpenURL", s.Run("tap rate_star_3"));
+            Assert.False(dialog.activeSelf);
+            dialog.SetActive(true);
+            Assert.Contains("OpenURL market://details?id=com.example.halloween", s.Run("tap rate_star_4"));
+            Assert.False(dialog.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void ScaleAnimationGrowsToItsMaximumAndShrinksAway()
+    {
+        using (var s = new Session())
+        {
+            var scaled = new GameObject("scaled").AddComponent<ScaleAnimation>();
+            scaled.scaleUp();
+            s.Run("wait 3.1");
+            Assert.Equal(3f, scaled.transform.localScale.x);
+            scaled.scaleDown();
+            s.Run("wait 3.1");
+            Assert.Equal(0f, scaled.transform.localScale.x);
         }
     }
 }
