@@ -10,7 +10,7 @@ using StbImageWriteSharp;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
+    public enum TextureFormat { RGB24 = 3 }
 
     public class Texture : Object
     {
@@ -34,7 +34,6 @@ namespace UnityEngine
 
         /// <summary>Coordinates outside the texture repeat, the default wrap mode.</summary>
         public void SetPixel(int x, int y, Color color) { pixels[Index(x, y)] = color; }
-        public Color GetPixel(int x, int y) { return pixels[Index(x, y)]; }
         int Index(int x, int y) { return ((y % height + height) % height) * width + (x % width + width) % width; }
         public void Apply() { }
 
@@ -152,15 +151,13 @@ namespace UnityEngine
         [NonSerialized] private readonly List<string> triggers = new List<string>();
         public void SetTrigger(string name) { triggers.Add(name); }
         public void SetInteger(string name, int value) { integers[name] = value; }
-        public int GetInteger(string name) { return integers.TryGetValue(name, out int value) ? value : 0; }
     }
 
     public class ParticleSystem : Component
     {
         public float duration = 1f;
         public int maxParticles = 1000;
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
+        public void Play() { }
     }
 
     public class AudioClip : Object { }

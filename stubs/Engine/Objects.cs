@@ -165,7 +165,6 @@ namespace UnityEngine
             }
         }
 
-        public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public void Translate(float x, float y, float z) { position += rotation * new Vector3(x, y, z); }
 

@@ -20,15 +20,8 @@ public class JSONObject
     public JSONObject(JSONObject[] items) { node = new JsonArray(items.Select(i => i.node.DeepClone()).ToArray()); }
     private JSONObject(JsonNode node) { this.node = node; }
 
-    /// <summary>The items of an array, or the values of an object.</summary>
-    public List<JSONObject> list
-    {
-        get
-        {
-            IEnumerable<JsonNode> items = node is JsonArray array ? array : node is JsonObject obj ? obj.Select(p => p.Value) : Enumerable.Empty<JsonNode>();
-            return items.Select(n => new JSONObject(n)).ToList();
-        }
-    }
+    /// <summary>The items of an array.</summary>
+    public List<JSONObject> list { get { return node.AsArray().Select(n => new JSONObject(n)).ToList(); } }
 
     /// <summary>The fields of an object, each value as text.</summary>
     public Dictionary<string, string> ToDictionary()
