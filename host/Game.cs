@@ -15,7 +15,8 @@ public class Game
     public Game(string serverUrl, string dataPath, bool preloader)
     {
         Player.Reset();
-        Application.persistentDataPath = dataPath;
+        // Unity's data folder always exists.
+        Application.persistentDataPath = System.IO.Directory.CreateDirectory(dataPath).FullName;
         Player.Levels[0] = preloader ? (Action)Scenes.Preloader : () => Scenes.CrossPromo(serverUrl);
         Player.Levels[1] = () => Scenes.Slots(serverUrl);
         Player.LoadLevel(0);

@@ -101,12 +101,7 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) { Values[key] = value; }
 
-        public static void Save()
-        {
-            Dictionary<string, string> current = Values;
-            Directory.CreateDirectory(Application.persistentDataPath);
-            File.WriteAllText(FilePath, JsonSerializer.Serialize(current));
-        }
+        public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
     }
 
     public static class Resources
