@@ -79,7 +79,7 @@ public static class Scenes
         controller.paidTextMesh = Text("paid", null, 40, -22);
         controller.freeSpinsTextMesh = Text("free_spins", null, 0, -30);
         controller.freeSpinsWinningsMesh = Text("free_spins_win", null, 0, -36);
-        controller.betTextMesh.text = controller.totalBetTextMesh.text = "1";
+        controller.betTextMesh.text = controller.totalBetTextMesh.text = controller.linesTextMesh.text = "1";
         controller.paidTextMesh.text = "0";
 
         controller.paytableObject = Renderer("paytable_screen", null, 150, 0, Blank("paytable_screen"), -2).gameObject;

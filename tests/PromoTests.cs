@@ -121,7 +121,7 @@ public class PromoTests
         {
             long now = System.DateTime.UtcNow.Ticks / System.TimeSpan.TicksPerMillisecond;
             Assert.Contains("menu_bonus: BONUS 59:5", s.Run("tap leader"));
-            SlotsPreferences.Instance.LastTime = now - SlotsPreferences.Instance.RechargePeriod + 90500;
+            SlotsPreferences.Instance.LastTime = now - SlotsPreferences.Instance.RechargePeriod + 90900;
             Assert.Contains("menu_bonus: BONUS 01:30", s.Run("wait 1"));
             SlotsPreferences.Instance.LastTime = now - SlotsPreferences.Instance.RechargePeriod;
             Assert.Contains("menu_bonus: BONUS READY", s.Run("wait 1"));
