@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using UnityEngine;
 using Xunit;
@@ -11,7 +10,7 @@ public class ProgressTests
     static SlotsPreferences Restart(string data)
     {
         Application.persistentDataPath = data;
-        typeof(SlotsPreferences).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        Session.ForgetPreferences();
         return SlotsPreferences.Instance;
     }
 

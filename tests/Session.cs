@@ -28,7 +28,7 @@ public sealed class Session : IDisposable
         PromoServer.Start();
         Data = data ?? Directory.CreateTempSubdirectory("slots").FullName;
         // A restart of the program: no object or singleton of the last run is left.
-        typeof(SlotsPreferences).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        ForgetPreferences();
         foreach (Type type in new[] { typeof(MySingleton<AndroidAdMobController>), typeof(MySingleton<playgames.GameManager>), typeof(MySingleton<UnityAdsExample>) })
         {
             type.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
@@ -38,6 +38,12 @@ public sealed class Session : IDisposable
             typeof(minigame.MiniGameObjects).GetField(e, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         Game = new Game(server, Data, preloader);
         Started = Run(preloader ? "wait 0.1" : "look");
+    }
+
+    /// <summary>Drops SlotsPreferences' instance, so the next use reads the data folder anew.</summary>
+    public static void ForgetPreferences()
+    {
+        typeof(SlotsPreferences).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
     }
 
     /// <summary>Leaves the data folder for the next run, which then owns it.</summary>
