@@ -39,17 +39,17 @@ public class ResultChecker
 	/// rarer a symbol is on the strips, the more it pays.
 	/// </summary>
 	private SymbolResultData[] symbols = {
-		new SymbolResultData("sprites_0", new int[]{5, 40, 150, 500}, false, true),
+		new SymbolResultData("sprites_0", new int[]{1, 8, 20, 100}, false, true),
 		new SymbolResultData("sprites_1", new int[]{0, 0, 0, 0}, true, false),
-		new SymbolResultData("sprites_2", new int[]{0, 20, 75, 200}, false, false),
-		new SymbolResultData("sprites_3", new int[]{0, 20, 75, 200}, false, false),
-		new SymbolResultData("sprites_4", new int[]{0, 5, 25, 100}, false, false),
-		new SymbolResultData("sprites_5", new int[]{0, 10, 40, 120}, false, false),
-		new SymbolResultData("sprites_6", new int[]{0, 15, 50, 150}, false, false),
-		new SymbolResultData("sprites_7", new int[]{5, 50, 200, 1000}, false, false),
-		new SymbolResultData("sprites_8", new int[]{0, 5, 25, 100}, false, false),
-		new SymbolResultData("sprites_9", new int[]{0, 10, 40, 120}, false, false),
-		new SymbolResultData("sprites_10", new int[]{2, 25, 100, 300}, false, false)
+		new SymbolResultData("sprites_2", new int[]{0, 6, 15, 60}, false, false),
+		new SymbolResultData("sprites_3", new int[]{0, 6, 15, 60}, false, false),
+		new SymbolResultData("sprites_4", new int[]{0, 3, 11, 40}, false, false),
+		new SymbolResultData("sprites_5", new int[]{0, 4, 12, 50}, false, false),
+		new SymbolResultData("sprites_6", new int[]{0, 5, 14, 55}, false, false),
+		new SymbolResultData("sprites_7", new int[]{1, 9, 25, 125}, false, false),
+		new SymbolResultData("sprites_8", new int[]{0, 3, 11, 40}, false, false),
+		new SymbolResultData("sprites_9", new int[]{0, 4, 12, 50}, false, false),
+		new SymbolResultData("sprites_10", new int[]{0, 7, 16, 70}, false, false)
 	};
 
 	public SymbolResultData getSymbolResultData(int index)

@@ -15,17 +15,17 @@ public class RulesTests
     [Fact]
     public void LineOfFivePaysItsAmountTimesTheBetLevel()
     {
-        Assert.Equal(200, Pay(1, 0, out ArrayList won, out ArrayList s, "4 5 6 8 9", "2 2 2 2 2", "3 4 5 6 8"));
+        Assert.Equal(60, Pay(1, 0, out ArrayList won, out ArrayList s, "4 5 6 8 9", "2 2 2 2 2", "3 4 5 6 8"));
         var item = (ResultItem)won[0];
         Assert.Equal(new object[] { 1, 3, "sprites_2" }, new object[] { item.line, item.count, item.resultData.name });
         Assert.Equal(Enumerable.Range(0, 5).Select(r => new Vector2(3, r)), item.symbolsPositions.Cast<Vector2>());
-        Assert.Equal(600, Pay(1, 2, out won, out s, "4 5 6 8 9", "2 2 2 2 2", "3 4 5 6 8"));
+        Assert.Equal(180, Pay(1, 2, out won, out s, "4 5 6 8 9", "2 2 2 2 2", "3 4 5 6 8"));
     }
 
     [Fact]
     public void PairsPayOnlyForTheRareSymbols()
     {
-        Assert.Equal(5, Pay(1, 0, out ArrayList won, out ArrayList s, "4 5 6 8 9", "7 7 4 5 6", "3 4 5 6 8"));
+        Assert.Equal(1, Pay(1, 0, out ArrayList won, out ArrayList s, "4 5 6 8 9", "7 7 4 5 6", "3 4 5 6 8"));
         Assert.Equal(0, ((ResultItem)won[0]).count);
         Assert.Equal(0, Pay(1, 0, out won, out s, "4 5 6 8 9", "4 4 5 6 8", "3 4 5 6 8"));
         Assert.Empty(won);
@@ -34,10 +34,10 @@ public class RulesTests
     [Fact]
     public void WildStandsInForAnySymbolButTheScatter()
     {
-        Assert.Equal(20, Pay(1, 0, out ArrayList won, out ArrayList s, "4 5 6 8 9", "0 3 3 4 5", "3 4 5 6 8"));
+        Assert.Equal(6, Pay(1, 0, out ArrayList won, out ArrayList s, "4 5 6 8 9", "0 3 3 4 5", "3 4 5 6 8"));
         Assert.Equal("sprites_3", ((ResultItem)won[0]).resultData.name);
-        Assert.Equal(500, Pay(1, 0, out won, out s, "4 5 6 8 9", "0 0 0 0 0", "3 4 5 6 8"));
-        Assert.Equal(5, Pay(1, 0, out won, out s, "4 5 6 8 9", "0 0 1 1 1", "3 4 5 6 8"));
+        Assert.Equal(100, Pay(1, 0, out won, out s, "4 5 6 8 9", "0 0 0 0 0", "3 4 5 6 8"));
+        Assert.Equal(1, Pay(1, 0, out won, out s, "4 5 6 8 9", "0 0 1 1 1", "3 4 5 6 8"));
         Assert.Equal(0, Pay(1, 0, out won, out s, "4 5 6 8 9", "1 1 1 1 1", "3 4 5 6 8"));
     }
 
@@ -53,8 +53,33 @@ public class RulesTests
     public void OnlyTheFirstLinesCountAndTheListIsSortedByPayout()
     {
         string[] rows = { "7 7 7 9 10", "4 4 4 6 8", "5 6 8 9 10" };
-        Assert.Equal(5, Pay(1, 0, out ArrayList won, out ArrayList s, rows));
-        Assert.Equal(55, Pay(3, 0, out won, out s, rows));
+        Assert.Equal(3, Pay(1, 0, out ArrayList won, out ArrayList s, rows));
+        Assert.Equal(12, Pay(3, 0, out won, out s, rows));
         Assert.Equal(new[] { 2, 1 }, won.Cast<ResultItem>().Select(i => i.line));
+    }
+
+    [Fact]
+    public void SpinsReturnLessThanTheirStakeWithFreeSpinsCounted()
+    {
+        new GameObject("general_data").AddComponent<GeneralData>();
+        Random.InitState(1);
+        int spins = 100000, triggers = 0;
+        float paid = 0, won = 0;
+        for (int i = 0; i < spins; i++)
+        {
+            ResultChecker.Instance.getWinResult(0, 20, out ArrayList stops);
+            // As Wheel lays a finished reel out: rows 2 and 3 from the strip, row 4 a random symbol.
+            string[][] reels = Enumerable.Range(0, 5).Select(r => new[] { -1, -1, GeneralData.reelChance[r][(int)stops[r]], GeneralData.reelChance[r][((int)stops[r] + 1) % 32], Random.Range(0, 11) }
+                .Select(n => "sprites_" + n).ToArray()).ToArray();
+            float win = ResultChecker.Instance.processResult(20, reels, 0, out ArrayList lines, out ArrayList scatters);
+            won += win;
+            if (scatters.Count > 2) triggers++;
+            paid += scatters.Count > 2 ? 3 * win : win;
+        }
+        // A trigger's own win is tripled; it brings 10 spins, each of which may bring 10 more, all
+        // tripled but the last.
+        float p = (float)triggers / spins;
+        float rtp = (paid + triggers * (30 / (1 - 10 * p) - 2) * won / spins) / (20f * spins);
+        Assert.True(rtp < 1);
     }
 }
