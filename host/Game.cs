@@ -96,14 +96,21 @@ public class Game
         }
     }
 
+    /// <summary>The object's name, and its sprite's where that is named otherwise.</summary>
+    static string Named(GameObject o)
+    {
+        SpriteRenderer renderer = o.GetComponent<SpriteRenderer>();
+        return renderer == null || renderer.sprite == null || renderer.sprite.name == o.name ? o.name : o.name + "=" + renderer.sprite.name;
+    }
+
     static void Touch(Vector3 at, TouchPhase phase)
     {
         Player.Touches = new[] { new Touch { position = new Vector2(at.x, at.y), phase = phase, deltaTime = Player.FrameTime } };
         Player.Step();
     }
 
-    /// <summary>The level, the visible symbols of each reel, the active texts, buttons, dialogs and
-    /// drawn pay lines.</summary>
+    /// <summary>The level, the visible symbols of each reel, the active texts, buttons, the bonus bar,
+    /// dialogs and drawn pay lines.</summary>
     public static IEnumerable<string> Screen()
     {
         yield return "level " + Player.LoadedLevel;
@@ -112,8 +119,14 @@ public class Game
             yield return "reels: " + string.Join(" | ", wheels.Select(w => string.Join(" ", new[] { 4, 6, 8 }.Select(i => w.getSymbolAt(i).GetComponent<Symbol>().Sprite.name))));
         foreach (TextMesh text in UnityEngine.Object.FindObjectsOfType(typeof(TextMesh)))
             yield return text.gameObject.name + ": " + text.text.Replace("\n", " ");
-        string buttons = string.Join(" ", UnityEngine.Object.FindObjectsOfType(typeof(Button)).Select(b => ((Button)b).gameObject.name));
+        // The UI buttons, then the objects that the game hit-tests, but for the menu's apps.
+        string buttons = string.Join(" ", UnityEngine.Object.FindObjectsOfType(typeof(Button)).Select(b => ((Button)b).gameObject.name)
+            .Concat(Player.Objects.Where(o => o.activeInHierarchy && o.GetComponent<Collider2D>() != null && o.GetComponent<IconExtras>() == null).Select(Named)));
         if (buttons.Length > 0) yield return "buttons: " + buttons;
+        // bonus_line's height reaches 0.98 when the recharge period is over; until the game first
+        // sets it, it keeps the scene's 1.
+        GameObject bonusLine = Find("bonus_line");
+        if (bonusLine != null && bonusLine.transform.localScale.y < 1) yield return "bonus bar: " + Math.Round(100 * bonusLine.transform.localScale.y / 0.98f) + "%";
         string dialogs = string.Join(", ", Dialogs.Where(d => Find(d) != null)
             .Select(d => d == "message" ? d + " " + Find(d).GetComponent<MessageDialog>().Type : d));
         if (dialogs.Length > 0) yield return "dialogs: " + dialogs;

@@ -137,9 +137,8 @@ public class SlotGameTests
         using (var s = new Session())
         {
             Assert.True(Game.Find("ambience").GetComponent<AudioSource>().isPlaying);
-            s.Run("tap audio");
+            Assert.Contains(" audio=audio_on ", s.Run("tap audio"));
             Assert.False(Game.Find("ambience").GetComponent<AudioSource>().isPlaying);
-            Assert.Equal("audio_on", Game.Find("audio").GetComponent<SpriteRenderer>().sprite.name);
             data = s.Keep();
         }
         using (var s = new Session(data: data))
@@ -159,8 +158,7 @@ public class SlotGameTests
             long now = DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond;
             Assert.Contains("credits: 1000", s.Run("wait 0.5", "tap bonus"));
             SlotsPreferences.Instance.LastTime = now - SlotsPreferences.Instance.RechargePeriod / 2;
-            s.Run("wait 1");
-            Assert.Equal(0.49f, Game.Find("bonus_line").transform.localScale.y, 2);
+            Assert.Contains("bonus bar: 50%", s.Run("wait 1"));
             SlotsPreferences.Instance.LastTime = now - SlotsPreferences.Instance.RechargePeriod;
             Assert.Contains("credits: 1250", s.Run("tap bonus"));
             Assert.Equal("250", Session.Text("paid"));
