@@ -73,8 +73,8 @@ public class RulesTests
                 .Select(n => "sprites_" + n).ToArray()).ToArray();
             float win = ResultChecker.Instance.processResult(20, reels, 0, out ArrayList lines, out ArrayList scatters);
             won += win;
-            if (scatters.Count > 2) triggers++;
-            paid += scatters.Count > 2 ? 3 * win : win;
+            paid += win;
+            if (scatters.Count > 2) { triggers++; paid += 2 * win; }
         }
         // A trigger's own win is tripled; it brings 10 spins, each of which may bring 10 more, all
         // tripled but the last.
