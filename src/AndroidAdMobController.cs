@@ -61,8 +61,8 @@ public class AndroidAdMobController : MySingleton<AndroidAdMobController>
     #region methods
 
     /// <summary>
-    /// Once a banner has loaded, this only shows it again. Otherwise it requests both the banner
-    /// and the interstitial.
+    /// Once a banner has loaded, this only shows it again. Otherwise it destroys any banner and
+    /// interstitial still loading and requests both anew.
     /// </summary>
     public void LoadAds()
     {
@@ -73,6 +73,7 @@ public class AndroidAdMobController : MySingleton<AndroidAdMobController>
 		}
 		
         #region Banner
+            clearAllAds();
             RequestBanner();
         RequestInterstitial();
             bannerView.Show();
@@ -94,6 +95,7 @@ public class AndroidAdMobController : MySingleton<AndroidAdMobController>
                 interstitial.Destroy();
                 interstitial = null;
             }
+            bannerLoaded = false;
         }
 
         public void HideBanner()
@@ -165,7 +167,7 @@ public class AndroidAdMobController : MySingleton<AndroidAdMobController>
         {
             // Shows an ad only when one is loaded and more than 60 seconds of Time.time have
             // passed since the last one shown.
-            if (interstitial.IsLoaded() && Time.time - lastInterstitialAdTime > 60)
+            if (interstitial != null && interstitial.IsLoaded() && Time.time - lastInterstitialAdTime > 60)
 
             {
                 lastInterstitialAdTime = Time.time;

@@ -67,7 +67,7 @@ public class CrossAppsAd : MonoBehaviour {
             JSONObject array = new JSONObject(jsonData);
 
             List<JSONObject> jsonArray = array.list; 
-            Dictionary<string, string> shownApp = jsonArray[0].ToDictionary();
+            Dictionary<string, string> shownApp = jsonArray.Count > 0 ? jsonArray[0].ToDictionary() : null;
             Dictionary<string, string> lastUnseenJson;
             GetShownApp(jsonData, out lastUnseenJson);
             

@@ -20,8 +20,8 @@ public class MySingleton<T> : MonoBehaviour where T : MonoBehaviour
     {
         get
         {
-            // Once any instance of T has been destroyed, every later call returns null. An
-            // OnDestroy running during shutdown therefore can't create a new object.
+            // Once the application is quitting, every later call returns null. An OnDestroy
+            // running during shutdown therefore can't create a new object.
             if (applicationIsQuitting)
             {
                 return null;
@@ -58,7 +58,7 @@ public class MySingleton<T> : MonoBehaviour where T : MonoBehaviour
 
     private static bool applicationIsQuitting = false;
 
-    public void OnDestroy()
+    public void OnApplicationQuit()
     {
         applicationIsQuitting = true;
     }

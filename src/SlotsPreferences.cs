@@ -38,9 +38,12 @@ public class SlotsPreferences
         sdCard = new SDCard();
         sec = new SlotsSecurity();
         fileKeyPath = Application.persistentDataPath + "/info.dat";
+        if (File.Exists(fileKeyPath))
+            readFileKey(fileKeyPath);
         if (fileKey == null)
         {
-            // Starts on the guest key, storing its hash in info.dat and loading that user's save.
+            // Without a readable info.dat, starts on the guest key, storing its hash in info.dat and
+            // loading that user's save.
             switchUser(GUEST_KEY);
         }
         else
@@ -645,6 +648,8 @@ public class SlotsPreferences
 		// Only the hash is written to info.dat, never the raw key.
 		fileKey = SlotsSecurity.hash256(key);
 		writeFileKey(fileKeyPath);
+		// The new user starts from their own save, or from defaults when it is missing or unreadable.
+		userData = null;
 		reloadData();
 	}
 

@@ -64,17 +64,19 @@ public class Symbol : MonoBehaviour {
 		symbolAspect = symbolMaxWidth/symbolMaxHeight;
 		
 		
-		minScale = heightScale;
+		// A texture wider than the symbol's box is fitted to symbolMaxWidth instead.
+		minScale = imageAspect > symbolAspect ? symbolMaxWidth * pixelsToUnit/TextureWidth : heightScale;
 		
-		symbolWidth = textureWidth * heightScale;
-		symbolHeight = symbolMaxHeight;
+		symbolWidth = textureWidth * minScale / pixelsToUnit;
+		symbolHeight = textureHeight * minScale / pixelsToUnit;
 		
 		sprRenderer = gameObject.GetComponent<SpriteRenderer>();
 	
 		sprRenderer.sprite = sprite;
 		
 		
-		// The same factor on both axes keeps the image aspect, so width follows from height.
+		// The same factor on both axes keeps the image aspect, so the other side follows from the
+		// fitted one.
 		transform.localScale = new Vector3(minScale, minScale, 1);
 		
 		

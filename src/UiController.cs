@@ -127,6 +127,12 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener
 		updateCredits ();
 	}
 
+	void OnDestroy ()
+	{
+		MiniGameObjects.OnWin -= HandleOnWin;
+		MiniGameObjects.OnCancel -= HandleCancelMiniGame;
+	}
+
 	void HandleCancelMiniGame ()
 	{
 		isRunning = false;
@@ -216,15 +222,15 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener
 		mWinning += miniGameWinings [0];
 		paidTextMesh.text = mWinning+"";
 		yield return new WaitForSeconds (0.9f);
-		// Aims for about 12.5 ticks, so a win of 250 uses steps of 20, but the displayed credit
-		// rises by only 1 per tick.
+		// Aims for about 12.5 ticks, so a win of 250 uses steps of 20, and the displayed credit
+		// rises by the same step.
 		float noCalls = 12.5f;
 		int increaseAmount = (int)(Math.Abs (mWinning) / noCalls);
 		if (increaseAmount < 1)
 			increaseAmount = 1;
 		while (mWinning > 0.1f) {
 			mWinning -= increaseAmount;
-			initialCredits++;
+			initialCredits += increaseAmount;
 			winningsAdded++;
 			creditTextMesh.text = initialCredits+"";
 			yield return new WaitForSeconds (0.08f);
@@ -387,9 +393,9 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener
 										betSum = 0;
 									}
 									else {
-										// Cycles 1..max and then wraps to 1: at betSum == max it
-										// adds -max+1.
-										betSum += ((betSum < maximumNoBets) ? 1 : -maximumNoBets +1); 
+										// Cycles 1..max and then wraps to 1: at betSum >= max it
+										// adds -betSum+1.
+										betSum += ((betSum < maximumNoBets) ? 1 : -betSum +1); 
 									}
 									
 									totalBetSum = betSum * linesCount;

@@ -120,6 +120,13 @@ public class MiniGameTests
         using (var s = new Session())
         {
             Assert.Contains("instructions: Scratch the card to win.", Open(s, 5));
+            var card = Game.Find("minigame").GetComponent<minigame.MiniGameObjects>();
+            for (int seed = 0; seed < 100; seed++)
+            {
+                UnityEngine.Random.InitState(seed);
+                card.setScratchAmounts();
+                Assert.True(Enumerable.Range(1, 9).GroupBy(i => Session.Text("scratch_amount_" + i)).Max(g => g.Count()) <= 3);
+            }
             float[] amounts = Enumerable.Range(1, 9).Select(i => float.Parse(Session.Text("scratch_amount_" + i))).ToArray();
             float win = amounts.GroupBy(a => a).Where(g => g.Count() >= 3).Select(g => g.Key).DefaultIfEmpty(0).Max();
             for (int i = 1; i < 9; i++) s.Run("touch scratch_amount_" + i);

@@ -50,6 +50,9 @@ public class ProgressTests
         SlotsPreferences.Instance.switchUser("alice");
         Assert.Equal(0, SlotsPreferences.Instance.Sound);
         Assert.True(File.Exists(Path.Combine(data, SlotsSecurity.hash256(SlotsSecurity.hash256("alice")))));
+        Assert.Equal(0, Restart(data).Sound);
+        SlotsPreferences.Instance.switchUser("bob");
+        Assert.Equal(1, SlotsPreferences.Instance.Sound);
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 /// <summary>The sign-in and rewarded-video services as the menu uses them.</summary>
@@ -9,6 +10,8 @@ public class ServicesTests
         string data;
         using (var s = new Session())
         {
+            // A scene's own GameManager going with its scene leaves the singleton to be made anew.
+            Object.Destroy(new GameObject("scene_games").AddComponent<playgames.GameManager>().gameObject);
             string screen = s.Run("tap leader", "tap leaderboard");
             Assert.Contains("Play Games: signed in\nPlay Games: score 1000 posted to leaderboard YOUR_LEADERBOARD_ID\nPlay Games: leaderboard shown", screen);
             data = s.Keep();

@@ -34,6 +34,9 @@ public class SlotGameTests
             Assert.True(win > 0);
             Assert.Equal(996 + win, Session.Credits);
             Assert.Contains("credits: " + (996 + win), screen);
+            // A square symbol is fitted to the reel's width, at 50 pixels a unit.
+            Symbol symbol = Game.Find("reel_0").GetComponent<Wheel>().getSymbolAt(6).GetComponent<Symbol>();
+            Assert.Equal(Wheel.symbolMaxWidth * 50 / symbol.TextureWidth, symbol.transform.localScale.x, 3);
         }
     }
 
@@ -223,7 +226,16 @@ public class SlotGameTests
         using (var s = new Session())
         {
             Assert.Contains("AdMob banner shown", s.Started);
-            Assert.True(MySingleton<AndroidAdMobController>.Instance.bannerLoaded);
+            var ads = MySingleton<AndroidAdMobController>.Instance;
+            Assert.True(ads.bannerLoaded);
+            // Cleared ads are requested anew, and a banner still loading is dropped for the next one.
+            ads.clearAllAds();
+            ads.ShowInterstitial();
+            s.Run("look");
+            ads.LoadAds();
+            ads.LoadAds();
+            Assert.Contains("AdMob banner shown: YOUR_BANNER_AD_UNIT_ID\nAdMob banner hidden: YOUR_BANNER_AD_UNIT_ID\nAdMob banner shown", s.Run("wait 0.1"));
+            Assert.True(ads.bannerLoaded);
         }
     }
 

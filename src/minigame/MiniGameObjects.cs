@@ -138,6 +138,10 @@ namespace minigame
             }
         }
 
+	    void OnDestroy() {
+            OnWin -= hasWon;
+        }
+
 	    // Use this for initialization
 	    void Start () {
 	        Init();
@@ -346,9 +350,9 @@ namespace minigame
 	                        yPixel = tex_y + j;
 
 	                        xPixel = xPixel >= 0 ? xPixel : 0;
-	                        xPixel = xPixel <= scratchTexture.width ? xPixel : scratchTexture.width;
-	                        yPixel = yPixel >= -1 ? yPixel : -1;
-	                        yPixel = yPixel <= scratchTexture.height ? yPixel : scratchTexture.height;
+	                        xPixel = xPixel < scratchTexture.width ? xPixel : scratchTexture.width - 1;
+	                        yPixel = yPixel >= 0 ? yPixel : 0;
+	                        yPixel = yPixel < scratchTexture.height ? yPixel : scratchTexture.height - 1;
 
 	                        scratchTexture.SetPixel(xPixel, yPixel, new Color(0, 0, 0));
 	                    }
@@ -598,9 +602,9 @@ namespace minigame
 	            // The cast unboxes the float stored in the ArrayList.
 	            float current = (float) possiblesArrayList[UnityEngine.Random.Range(0,possiblesArrayList.Count)];
 	            int count = 0;
-	            for (int j = 3 ; j <= i; j++)
+	            for (int j = 0 ; j < i; j++)
 	            {
-	                if (scratchActualWinnings[i] == current)
+	                if (scratchActualWinnings[j] == current)
 	                {
 	                    count++;
 	                    if (count == 2)
