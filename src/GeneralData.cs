@@ -21,7 +21,7 @@ public class GeneralData : MonoBehaviour {
     public const string tapjoySecret = "YOUR_TAPJOY_SECRET";
 	
 	public const string googleBannerId = "YOUR_ADMOB_BANNER_ID";
-	public const string googleInterstetialId = "YOUR_ADMOB_INTERSTITIAL_ID";
+	public const string googleInterstitialId = "YOUR_ADMOB_INTERSTITIAL_ID";
 	
 	
 	//Social

@@ -314,12 +314,12 @@ public class IconScroller : MonoBehaviour
 	{
 		// Demo: scroll left for 7 s, then stop both; the reverse scroll would start only at 8 s,
 		// so it is stopped before it runs.
-		StartCoroutine("swipSImulation");
-		StartCoroutine("swipSImulationReverse");
-		StartCoroutine("swipSImulationStop");
+		StartCoroutine("swipeSimulation");
+		StartCoroutine("swipeSimulationReverse");
+		StartCoroutine("swipeSimulationStop");
 	}
 
-	IEnumerator swipSImulation()
+	IEnumerator swipeSimulation()
 	{
 		while(true)
 		{
@@ -328,10 +328,10 @@ public class IconScroller : MonoBehaviour
 		}
 	}
 
-	IEnumerator swipSImulationReverse()
+	IEnumerator swipeSimulationReverse()
 	{
 		yield return new WaitForSeconds(8f);
-		StopCoroutine("swipSImulation");
+		StopCoroutine("swipeSimulation");
 
 		while(true)
 		{
@@ -340,12 +340,12 @@ public class IconScroller : MonoBehaviour
 		}
 	}
 
-	IEnumerator swipSImulationStop()
+	IEnumerator swipeSimulationStop()
 	{
 		yield return new WaitForSeconds(7f);
 
-		StopCoroutine("swipSImulation");
-		StopCoroutine("swipSImulationReverse");
+		StopCoroutine("swipeSimulation");
+		StopCoroutine("swipeSimulationReverse");
 
 		// Refreshing the start position lets snapToCenter pick the right direction after the demo.
 		toCenterStartPos = levelObjects[lastCenteredObjectIndex].transform.position;

@@ -8,8 +8,8 @@ using System.Collections;
 /// </summary>
 public class LinesWinGR : MonoBehaviour 
 {
-    private Mesh ml;
-    private Material lmat;
+    private Mesh lineMesh;
+    private Material lineMaterial;
     private ArrayList points;
 
     private float lineSize = 0.27f;
@@ -17,8 +17,8 @@ public class LinesWinGR : MonoBehaviour
 
     public Color LineColor
     {
-        get{ return lmat.color;}
-        set{lmat.color = value;}
+        get{ return lineMaterial.color;}
+        set{lineMaterial.color = value;}
     }
 
     public ArrayList Points
@@ -32,8 +32,8 @@ public class LinesWinGR : MonoBehaviour
         points = new ArrayList();
         shader = Shader.Find("Sprites/Default");
 
-        ml = new Mesh();
-        lmat = new Material(shader);
+        lineMesh = new Mesh();
+        lineMaterial = new Material(shader);
     }
 
 
@@ -51,14 +51,14 @@ public class LinesWinGR : MonoBehaviour
     void Draw()
     {
 		// Drawn on layer 0 in world space at this transform, so points are offsets from it.
-		Graphics.DrawMesh (ml, transform.position, transform.rotation, lmat, 0);
+		Graphics.DrawMesh (lineMesh, transform.position, transform.rotation, lineMaterial, 0);
     }
 
     public void clearPoints()
     {
-        if (ml != null)
+        if (lineMesh != null)
         {
-            ml.Clear();
+            lineMesh.Clear();
         }
         points.Clear();
         // Clears the old list first, so a list given through Points is emptied too.
@@ -67,8 +67,8 @@ public class LinesWinGR : MonoBehaviour
 
 	public void updateLines()
 	{
-		ml.Clear();
-        ml = new Mesh();
+		lineMesh.Clear();
+        lineMesh = new Mesh();
 		transform.rotation = Quaternion.identity;
 		
         ArrayList indices = new ArrayList();
@@ -80,7 +80,7 @@ public class LinesWinGR : MonoBehaviour
 		
 		for (int i = 0; i < points.Count; i++)
 		{
-			Vector3 dirTocamera = Camera.main.transform.position - (Vector3) points[i];
+			Vector3 dirToCamera = Camera.main.transform.position - (Vector3) points[i];
 			Vector3 dirToNext;
 			if (i == 0) {
 				dirToNext = (Vector3)points[i+1] - (Vector3) points[i];
@@ -92,11 +92,11 @@ public class LinesWinGR : MonoBehaviour
 				dirToNext = (Vector3)points[i+1] - (Vector3) points[i-1];
 			}
 			dirToNext.Normalize();
-			dirTocamera.Normalize();
+			dirToCamera.Normalize();
 			// Offsets each point sideways, perpendicular to both line and camera, so the strip is
 			// 2 × 0.27 wide facing the viewer.
-			Vector3 pt1 = (Vector3)points[i] + lineSize * Vector3.Cross(dirToNext, dirTocamera);
-			Vector3 pt2 = (Vector3)points[i] - lineSize * Vector3.Cross(dirToNext, dirTocamera);
+			Vector3 pt1 = (Vector3)points[i] + lineSize * Vector3.Cross(dirToNext, dirToCamera);
+			Vector3 pt2 = (Vector3)points[i] - lineSize * Vector3.Cross(dirToNext, dirToCamera);
 			if (i<points.Count-1) {
                 // Two triangles join this point's vertex pair to the next pair; the last point
                 // adds none.
@@ -113,9 +113,9 @@ public class LinesWinGR : MonoBehaviour
             verts.Add(pt2);
 		}
 
-        ml.vertices = (Vector3[])verts.ToArray(typeof(Vector3));
-        ml.triangles = (int[])indices.ToArray(typeof(int));
+        lineMesh.vertices = (Vector3[])verts.ToArray(typeof(Vector3));
+        lineMesh.triangles = (int[])indices.ToArray(typeof(int));
 		
-    	ml.RecalculateBounds();
+    	lineMesh.RecalculateBounds();
 	}
 }

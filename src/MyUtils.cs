@@ -9,13 +9,13 @@ public class MyUtils {
 		{ 
 			// The upper bound is exclusive, so the partner ranges from counter + 1 to Length - 1
 			// and no element stays in place.
-			int ramdomIndex = Random.Range(counter + 1, array.Length );
+			int randomIndex = Random.Range(counter + 1, array.Length );
 			
 			var value = array[counter]; 
 			
-			array[counter] = array[ramdomIndex]; 
+			array[counter] = array[randomIndex]; 
 			
-			array[ramdomIndex] = value;
+			array[randomIndex] = value;
 		} 
 		
 	

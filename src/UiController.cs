@@ -62,7 +62,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener
 	SlotsServerRequest request;
 	int adCounter = 0;
 	minigame.MiniGameObjects miniGameObjComponent;
-	float[] miniGameWinings;
+	float[] miniGameWinnings;
 	AudioSource stopSource, winSource, loseSource;
 	AppsDialogRequest menuDialogComponent;
 	private ShowPayLines showPayLines;
@@ -148,7 +148,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener
 	void HandleOnWin (float[] amount)
 	{
 		dialogShown = false;
-		miniGameWinings = amount;
+		miniGameWinnings = amount;
 		if (amount [0] > 0f) {
 			// The count-up starts from the credit total before the change, while the stored credit
 			// already holds the final value.
@@ -197,7 +197,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener
 			loseSource = AddAudio ("sounds/lose",false,true,1f);
 		playSound (loseSource);
 		miniGameObjComponent.CloseMiniGame ();
-		mWinning = miniGameWinings [0];
+		mWinning = miniGameWinnings [0];
 		// Step size chosen so the count-down takes about the sound's length at 0.01 s per step;
 		// for a loss of 1000, the step is (int)(1000*0.02/1.358) = 14.
 		int decreaseAmount = (int)(Math.Abs (mWinning) * 0.02f / soundDuration);
@@ -219,7 +219,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener
 		checkFreeSpin ();
 		miniGameObjComponent.CloseMiniGame ();
 		playSound (winSource);
-		mWinning += miniGameWinings [0];
+		mWinning += miniGameWinnings [0];
 		paidTextMesh.text = mWinning+"";
 		yield return new WaitForSeconds (0.9f);
 		// Aims for about 12.5 ticks, so a win of 250 uses steps of 20, and the displayed credit
@@ -898,7 +898,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener
 		}
 	}
 
-	IEnumerator messageCloseCourutine() {
+	IEnumerator messageCloseCoroutine() {
 		yield return new WaitForSeconds(2);
 		hideMessage();
 	}
@@ -992,7 +992,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener
 		startGame();
 	}
 
-	IEnumerator closeParicles() {
+	IEnumerator closeParticles() {
 			yield return new WaitForSeconds(coinParticles.duration);
 			coinParticles.gameObject.SetActive(false);
 		}

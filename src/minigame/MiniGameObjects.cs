@@ -28,7 +28,7 @@ namespace minigame
 	    /// 16 slices to match calculateIndex, each 22.5 degrees. A 0 slice takes away all of the
 	    /// player's credits.
 	    /// </summary>
-	    private float[] wheelWinings = { 0, 125, 180, 500, 100, 75, 450, 150, 125, 250, 500, 75, 375, 125, 150, 450 };
+	    private float[] wheelWinnings = { 0, 125, 180, 500, 100, 75, 450, 150, 125, 250, 500, 75, 375, 125, 150, 450 };
 	    /// <summary>
 	    /// Multiplied by current credits. Index 0 reports +credits and index 1 reports minus half.
 	    /// With 1000 credits that is +1000 or -500.
@@ -37,11 +37,11 @@ namespace minigame
 	    /// <summary>
 	    /// One entry per gift object. Init shuffles it, so giftObjects needs at least six entries.
 	    /// </summary>
-	    private float[] giftWinings = { 0, 50, 125, 250, 375, 500 };
+	    private float[] giftWinnings = { 0, 50, 125, 250, 375, 500 };
 	    /// <summary>
 	    /// One entry per envelope. Init shuffles it, so letterObjects needs at least nine entries.
 	    /// </summary>
-	    private float[] letterWinings = { 0, 0, 0, 50, 50, 125, 125, 250, 250 };
+	    private float[] letterWinnings = { 0, 0, 0, 50, 50, 125, 125, 250, 250 };
 	    private float[] scratchActualWinnings;
 	    /// <summary>
 	    /// Repeated values weight the draw. 50 appears 7 times in 30 entries, so about 23% of draws
@@ -90,7 +90,7 @@ namespace minigame
 	    /// </summary>
 	    int guessCount = 1;
 	    bool doSpin;
-	    bool isSpining;
+	    bool isSpinning;
 	    /// <summary>
 	    /// Set by hasWon when any win is raised. After that, hitTest returns nothing, so no more
 	    /// picks or repeat wins happen.
@@ -221,7 +221,7 @@ namespace minigame
 		// gives 820.
 		if(doSpin) {
 			doSpin = false;
-			isSpining = true;
+			isSpinning = true;
 			
 			wheelRotAngle = 0f;
 			float randAngle = UnityEngine.Random.Range(0f,360f);
@@ -270,7 +270,7 @@ namespace minigame
 	}
 
 	/// <summary>
-	/// The wheel, the half wheel and the hand all start a spin. A spin is ignored while isSpining
+	/// The wheel, the half wheel and the hand all start a spin. A spin is ignored while isSpinning
 	/// is set. The clicked flag is set before the flip animation, so the pick counts on the next
 	/// frame.
 	/// </summary>
@@ -278,12 +278,12 @@ namespace minigame
 
 		if(touchedObject == wheelObject)
 		{
-			if(!isSpining)
+			if(!isSpinning)
 				doSpin = true;
 		}
 		if(touchedObject == halfWheelObject || touchedObject == handObject)
 		{
-			if(!isSpining)
+			if(!isSpinning)
 				doSpin = true;
 		}
 
@@ -499,7 +499,7 @@ namespace minigame
 	    /// </summary>
 	    public void Init()
 	    {
-	        isSpining = false;
+	        isSpinning = false;
 	        labelsList = new ArrayList();
 
 
@@ -511,8 +511,8 @@ namespace minigame
 	        wonFlag = false;
 	        gifts = new GuessBlock[6];
 	        letters = new GuessBlock[9];
-	        MyUtils.shuffleArray(letterWinings);
-	        MyUtils.shuffleArray(giftWinings);
+	        MyUtils.shuffleArray(letterWinnings);
+	        MyUtils.shuffleArray(giftWinnings);
 
 
 	        SpriteRenderer spriteRenderer = starObject.GetComponent<SpriteRenderer>();
@@ -539,7 +539,7 @@ namespace minigame
 	            gifts[i] = new GuessBlock();
 	            gifts[i].gameObject = giftObjects[i];
 	            gifts[i].gameObject.transform.rotation = Quaternion.identity;
-	            gifts[i].amount = giftWinings[i];
+	            gifts[i].amount = giftWinnings[i];
 	        }
 
 	        for (int i = 0; i < 9; i++)
@@ -549,7 +549,7 @@ namespace minigame
 	            letters[i] = new GuessBlock();
 	            letters[i].gameObject = letterObjects[i];
 	            letters[i].gameObject.transform.rotation = Quaternion.identity;
-	            letters[i].amount = letterWinings[i];
+	            letters[i].amount = letterWinnings[i];
 	        }
 
 	        wheelObject.transform.rotation = Quaternion.identity;
@@ -771,7 +771,7 @@ namespace minigame
 	            calculateIndex(wheelTotalRotationAngle);
 	            // Double game pays credits times the multiplier, rounded. The wheel pays its slice
 	            // amount, or minus all current credits when the slice is 0.
-	            OnWin(new float[] {MINIGAME_TYPE != TYPE_WHEEL ? (float) System.Math.Round(SlotsPreferences.Instance.Credits*doubleNothing[winIndex]) : wheelWinings[winIndex] != 0 ? wheelWinings[winIndex] : -SlotsPreferences.Instance.Credits});
+	            OnWin(new float[] {MINIGAME_TYPE != TYPE_WHEEL ? (float) System.Math.Round(SlotsPreferences.Instance.Credits*doubleNothing[winIndex]) : wheelWinnings[winIndex] != 0 ? wheelWinnings[winIndex] : -SlotsPreferences.Instance.Credits});
 	        }
         }
 
