@@ -555,7 +555,7 @@ public class SlotsPreferences
 		userData.minigameOrder = null;
 		userData.minigameOrderPos = 0;
         // Ticks are 100 ns, so dividing by 10000 gives milliseconds since 0001-01-01 UTC.
-        userData.lastTime = DateTime.UtcNow.Ticks / 10000;
+        userData.lastTime = DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond;
 		userData.user = string.Empty;
 		userData.email = string.Empty;
         userData.hasRated = false;

@@ -112,8 +112,8 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener
 		}
 		// One slot per reel; onRotationFinished fills them in stop order, indexed by reelCount.
 		reelsResult = new string[5][];
-		buttonSource = AddAudio ("sounds/button", false, true, 1f);
-		reelSpinSource = AddAudio ("sounds/spin", false, true, 1f);
+		buttonSource = AddAudio (GeneralData.SOUND_BUTTON, false, true, 1f);
+		reelSpinSource = AddAudio (GeneralData.SOUND_SPIN, false, true, 1f);
 		if (SlotsPreferences.Instance.Sound == 0) {
 				hudElements.audioButton.sprite = hudElements.audioOnSprite;
 				ambienceAudioSource.Stop ();
@@ -194,7 +194,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener
 		yield return new WaitForSeconds (1.5f);
 		checkFreeSpin ();
 		if (loseSource == null)
-			loseSource = AddAudio ("sounds/lose",false,true,1f);
+			loseSource = AddAudio (GeneralData.SOUND_LOSE,false,true,1f);
 		playSound (loseSource);
 		miniGameObjComponent.CloseMiniGame ();
 		mWinning = miniGameWinnings [0];
@@ -252,7 +252,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener
 		}
 		showPayLines.showLineNumbers (linesCount);
 		linesTextMesh.text = linesCount+"";	
-		winSource = AddAudio ("sounds/symbols/sprites_8", false, true, 1f);
+		winSource = AddAudio (GeneralData.SOUND_WIN, false, true, 1f);
 
 		// Expects winAudioClips to be indexed by the same symbol numbers as ResultChecker's symbol
 		// data; symbols without their own sound share winSource.
@@ -544,7 +544,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener
 		// The bonus cycles 250, 500, 750, 1000, then wraps back to 250 because the index is taken
 		// mod 4.
 		int bonusValue = 250 * (SlotsPreferences.Instance.FreeCoinsIndex + 1);
-		SlotsPreferences.Instance.FreeCoinsIndex = (short)((SlotsPreferences.Instance.FreeCoinsIndex + 1) % 4);
+		SlotsPreferences.Instance.FreeCoinsIndex = (short)((SlotsPreferences.Instance.FreeCoinsIndex + 1) % SlotsPreferences.FREE_COINS_TIERS);
 		SlotsPreferences.Instance.Credits += bonusValue;
 		updateCredits ();
 		paidTextMesh.text = bonusValue + "";
@@ -708,7 +708,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener
 		}
 		SlotsPreferences.Instance.SpinCount++;
 		// Wraps SpinCount to 0 after 100,000,000 spins.
-		if(SlotsPreferences.Instance.SpinCount > 100000000)
+		if(SlotsPreferences.Instance.SpinCount > SlotsPreferences.MAX_SPINS)
 			SlotsPreferences.Instance.SpinCount = 0;
 	}
 
@@ -851,12 +851,12 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener
 			minigameShown = true;
 			// Raises the persisted NextMiniGame from 0 to 1 and then to 2, capping it at 2; it
 			// selects the spin-count tier checkMiniGame uses.
-			if (SlotsPreferences.Instance.NextMiniGame < 1) {
-				SlotsPreferences.Instance.NextMiniGame = 1;
-			} else if (SlotsPreferences.Instance.NextMiniGame < 2) {
-				SlotsPreferences.Instance.NextMiniGame = 2;
-			} else if (SlotsPreferences.Instance.NextMiniGame > 2) {
-				SlotsPreferences.Instance.NextMiniGame = 2;
+			if (SlotsPreferences.Instance.NextMiniGame < SlotsPreferences.MINIGAME_TIER2) {
+				SlotsPreferences.Instance.NextMiniGame = SlotsPreferences.MINIGAME_TIER2;
+			} else if (SlotsPreferences.Instance.NextMiniGame < SlotsPreferences.MINIGAME_TIER3) {
+				SlotsPreferences.Instance.NextMiniGame = SlotsPreferences.MINIGAME_TIER3;
+			} else if (SlotsPreferences.Instance.NextMiniGame > SlotsPreferences.MINIGAME_TIER3) {
+				SlotsPreferences.Instance.NextMiniGame = SlotsPreferences.MINIGAME_TIER3;
 			}
 			isRunning = true;
 			showMiniGame ();
@@ -1043,7 +1043,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener
 		{
 
 		 if(stopSource == null)
-		  	stopSource = AddAudio("sounds/reel_stop",false,true,1f);
+		  	stopSource = AddAudio(GeneralData.SOUND_REEL_STOP,false,true,1f);
 		  	playSound(stopSource);
 		
 		ArrayList result = new ArrayList ();

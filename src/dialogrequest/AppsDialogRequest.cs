@@ -471,7 +471,7 @@ namespace dialogrequest{
             for (int i = 0; i < appJsonList.Count; i += NUM_OF_ICONS_PER_LINE)
             {
                 // Always true since i steps by 8; one set is made per eight apps.
-                if (i % 8 == 0)
+                if (i % NUM_OF_ICONS_PER_LINE == 0)
                 {
                     GameObject iconSet = (GameObject)Instantiate(iconContainer, new Vector3(82, 0, transform.position.z - 0.1f), Quaternion.identity);
                     iconSet.SetActive(true);
