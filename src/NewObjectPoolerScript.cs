@@ -34,7 +34,7 @@ public class NewObjectPoolerScript : MonoBehaviour
 	
 	GameObject addObject ()
 	{
-		GameObject obj = Instantiate (pooledObject) as GameObject;
+		GameObject obj = Instantiate (pooledObject);
         obj.SetActive(false);
 		pooledObjects.Add (obj);
 		return obj;

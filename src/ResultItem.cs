@@ -28,6 +28,6 @@ public class ResultItem : System.IComparable
 	 {
 	 	// Sorts in descending order of the payout at each item's current count. If this pays 50
 	 	// and the other pays 100, it returns +1, so this item goes after the other.
-	 	return (int)System.Math.Sign(((ResultItem)obj).resultData.amount[((ResultItem)obj).count] - resultData.amount[count]);
+	 	return System.Math.Sign(((ResultItem)obj).resultData.amount[((ResultItem)obj).count] - resultData.amount[count]);
 	 }
 }

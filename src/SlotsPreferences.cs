@@ -588,8 +588,7 @@ public class SlotsPreferences
 		// On a SerializationException, fileKey keeps its previous value.
 		fileKey = (string) bf.Deserialize(cs);
 		}
-		catch (System.Runtime.Serialization.SerializationException ex) {
-			string test = ex.Message;
+		catch (System.Runtime.Serialization.SerializationException) {
 		}
 		}
 	}

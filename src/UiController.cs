@@ -620,7 +620,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener
 		}
 		// Fill fraction is levelStage over RechargePeriod, scaled by 0.98; halfway through the
 		// period, y scale is 0.49.
-		hudElements.bonusLine.gameObject.transform.localScale = new Vector3(hudElements.bonusLine.gameObject.transform.localScale.x,((float)0.98 * levelStage / SlotsPreferences.Instance.RechargePeriod),hudElements.bonusLine.gameObject.transform.localScale.z);
+		hudElements.bonusLine.gameObject.transform.localScale = new Vector3(hudElements.bonusLine.gameObject.transform.localScale.x,(0.98f * levelStage / SlotsPreferences.Instance.RechargePeriod),hudElements.bonusLine.gameObject.transform.localScale.z);
 		// Re-centres the bar after scaling so its bottom edge stays at
 		// bottomFreeCoinsLevelElementPos.
 		hudElements.bonusLine.gameObject.transform.position = new Vector3(hudElements.bonusLine.gameObject.transform.position.x,bottomFreeCoinsLevelElementPos + hudElements.bonusLine.gameObject.transform.localScale.y * hudElements.bonusLine.sprite.bounds.size.y/2,hudElements.bonusLine.gameObject.transform.position.z);
@@ -1028,8 +1028,6 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener
 		long ticksDiff = SlotsPreferences.Instance.RechargePeriod - ((System.DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond) - SlotsPreferences.Instance.LastTime);
 		if (ticksDiff < 0)
 			ticksDiff = 0;
-		int diffSeconds = (int)(ticksDiff / 1000) % 60;
-		int diffMinutes = (int)((ticksDiff / (1000 * 60)) % (60));
 		// levelStage is the elapsed part of the period, clamped once the bonus is ready.
 		levelStage = SlotsPreferences.Instance.RechargePeriod - ticksDiff;
 		if (ticksDiff <= 0)

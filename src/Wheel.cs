@@ -114,7 +114,7 @@ public class Wheel : MonoBehaviour {
     /// </summary>
     void FixedUpdate () {
         // Movement only runs between doSpin and the frame where doBreak turns Stopped back on.
-        if (!this.Stopped == true) {
+        if (!this.Stopped) {
             float distance = .028f; //tick distance
 
             if (this.currentState == ReelAnimationState.StartSpin) {
@@ -147,7 +147,6 @@ public class Wheel : MonoBehaviour {
                     this.symbolObjects [i].transform.Translate (0, -distance, 0);
 
                 } else {
-                    Symbol symbol = symbolObjects[i].GetComponent<Symbol>();
                     // Each symbol/empty pair shares one row (i / 2), giving rows from 3 down to -1
                     // spaced 12.1 apart; an empty result moves every row up half a step so the gap
                     // sits in the centre.

@@ -383,7 +383,7 @@ namespace dialogrequest{
                 // Remaining time in milliseconds = recharge period minus time since the last
                 // bonus; clamped at 0 below. Example: period 600000, 90000 elapsed gives 510000,
                 // shown as "BONUS 08:30".
-                long rechargeTime = SlotsPreferences.Instance.RechargePeriod - ((long)(DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond) - SlotsPreferences.Instance.LastTime);
+                long rechargeTime = SlotsPreferences.Instance.RechargePeriod - ((DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond) - SlotsPreferences.Instance.LastTime);
                 if (rechargeTime < 0) rechargeTime = 0;
                 int seconds = (int)(rechargeTime / 1000) % 60;
                 // Minutes wrap at 60, so periods of an hour or more show only the remainder.

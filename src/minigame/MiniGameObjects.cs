@@ -534,8 +534,6 @@ namespace minigame
 
 	        for (int i = 0; i < 6; i++)
 	        {
-	            int x = i/3;
-	            int y = i%3;
 	            gifts[i] = new GuessBlock();
 	            gifts[i].gameObject = giftObjects[i];
 	            gifts[i].gameObject.transform.rotation = Quaternion.identity;
@@ -544,8 +542,6 @@ namespace minigame
 
 	        for (int i = 0; i < 9; i++)
 	        {
-	            int x = i/3;
-	            int y = i%3;
 	            letters[i] = new GuessBlock();
 	            letters[i].gameObject = letterObjects[i];
 	            letters[i].gameObject.transform.rotation = Quaternion.identity;

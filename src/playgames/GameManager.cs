@@ -110,12 +110,12 @@ namespace playgames
                 // post.
                 if(currentScore > mHighestPostedScore) {
                     Social.ReportScore(
-                        (int)currentScore,
+                        currentScore,
                         GameIds.LeaderboardId,
                         (bool success) => {
                         });
                     // Recorded as soon as the report is sent, without waiting for its result.
-                    mHighestPostedScore = (int)currentScore;
+                    mHighestPostedScore = currentScore;
                 }
             }
         }
@@ -141,7 +141,7 @@ namespace playgames
                             // here, so this just opens the UI.
                             ShowLeaderboardUI();
                         });
-                    mHighestPostedScore = (int)currentScore;
+                    mHighestPostedScore = currentScore;
                 }
                 else {
                     ShowLeaderboardUI();
