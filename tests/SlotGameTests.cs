@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The level-1 jobs, played through the host's scene and commands.</summary>
+/// <summary>The slot game on level 1, played through the host's scene and commands.</summary>
 public class SlotGameTests
 {
     static string[][] Shown(string screen)
